@@ -1,0 +1,10 @@
+namespace JalneVia.Models
+{
+    public class AppSettings
+    {
+        public string ApiEndpoint { get; set; }
+
+        public string AvailGamesId { get; set; }
+    }
+
+}

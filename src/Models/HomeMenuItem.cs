@@ -1,0 +1,16 @@
+namespace JalneVia.Models
+{
+    public enum MenuItemType
+    {
+        Browse,
+        About,
+        Store,
+        ChangeLan
+    }
+    public class HomeMenuItem
+    {
+        public MenuItemType Id { get; set; }
+
+        public string Title { get; set; }
+    }
+}
