@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Xamarin.Auth;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using JalneVia.Authentication.Facebook.Entities;

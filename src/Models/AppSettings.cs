@@ -5,6 +5,10 @@ namespace JalneVia.Models
         public string ApiEndpoint { get; set; }
 
         public string AvailGamesId { get; set; }
+
+        public string GoogleUserInfoEndpoint { get; set; }
+
+        public string FacebookUserInfoEndpoint { get; set; }
     }
 
 }

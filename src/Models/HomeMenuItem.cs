@@ -5,7 +5,10 @@ namespace JalneVia.Models
         Browse,
         About,
         Store,
-        ChangeLan
+        ChangeLan,
+        Init,
+        Token,
+        Game_Selector
     }
     public class HomeMenuItem
     {

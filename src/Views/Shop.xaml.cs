@@ -1,21 +1,11 @@
-using JalneVia.Authentication.Google;
 using JalneVia.Authentication.Google.Interfaces;
 using JalneVia.Controls;
-using JalneVia.Models;
-using Newtonsoft.Json;
-using Plugin.InAppBilling;
-using System;
-using System.Net.Http;
-using System.Text;
-using Xamarin.Auth;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using JalneVia.Authentication.Facebook;
 using JalneVia.Authentication.Facebook.Interfaces;
 
 namespace JalneVia.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Shop : ContentPage, IGoogleAuthenticationDelegate , IFacebookAuthenticationDelegate
 	{
         private StackLayout logginContainer;
@@ -28,11 +18,6 @@ namespace JalneVia.Views
         private StackLayout unlock_never;
         private StackLayout unlock_truth;
         private StackLayout unlock_strip;
-
-		public Shop()
-		{
-			InitializeComponent();
-        }
 
         private void InitializeComponent()
         {
@@ -297,199 +282,5 @@ namespace JalneVia.Views
         {
             return (T)Application.Current.Resources[key];
         }
-
-        protected async override void OnAppearing()
-		{
-            if(GoogleManager.Instance.GoogleUser == null && FacebookManager.Instance.FBPerson == null)
-            {
-                logginContainer.IsVisible = true;
-                googleSignIn.GestureRecognizers.Add(new TapGestureRecognizer((view) =>
-                {
-                    OnGoogleSignInButtonTap();
-                }));
-                facebookSignIn.GestureRecognizers.Add(new TapGestureRecognizer((view) =>
-                {
-                    OnFacebookSignInButtonTap();
-                }));
-                
-            } else
-            {
-                logginContainer.IsVisible = false;
-
-                if (GoogleManager.Instance.GoogleUser != null)
-                {
-                    await DisplayAlert("Google Connected User | OnAppCreate", 
-                        "Email: " + GoogleManager.Instance.GoogleUser.Email +
-                        "\nName: " + GoogleManager.Instance.GoogleUser.Name + 
-                        "\nFamily Name: " + GoogleManager.Instance.GoogleUser.FamilyName +
-                        "\nGiven Name: " + GoogleManager.Instance.GoogleUser.GivenName +
-                        "\nApp ID: " + App.ALRELIN_MENU_ID +
-                        "\nUser ID Test: " + GoogleManager.Instance.GoogleUser.Id +
-                        "\nUser ID Decoded: " + GoogleManager.Instance.GoogleUser.DecodedId() +
-                        "\nPayload: " + GoogleManager.Instance.GoogleUser.PictureUrl + 
-                        "\nServer Code: " + GoogleManager.Instance.GoogleUser.ServerAuthCode, "Ok");
-
-                    HttpClient client = new HttpClient();
-                    var uriClient = new Uri(String.Format(AppConstants.SearchClientEmail, App.ALRELIN_MENU_ID, GoogleManager.Instance.GoogleUser.GetEmail()));
-                    var responseClient = await client.GetAsync(uriClient);   
-
-                    if(responseClient.IsSuccessStatusCode)
-                    {
-                        var contentClient = await responseClient.Content.ReadAsStringAsync();
-                        ClientModel client_ = JsonConvert.DeserializeObject<ClientModel>(contentClient);
-
-                        if (client_.MessageState == "E")
-                        {
-                            RegisterClient(GoogleManager.Instance.GoogleUser.GetId());
-                        }
-                        else if (client_.MessageState == "W")
-                        {
-                            //1.- Si el cliente no ha hecho asociación con la App ID, se hace y se actualiza la info del cliente.
-                            var uriAutoLoginClient = new Uri(String.Format(AppConstants.AutoLoginClientAppId, App.ALRELIN_MENU_ID, GoogleManager.Instance.GoogleUser.GetId()));
-                            var responseAutoLgoinClient = await client.GetAsync(uriAutoLoginClient);
-                            if (responseAutoLgoinClient.IsSuccessStatusCode)
-                            {
-                                var contentClientWay1 = await responseAutoLgoinClient.Content.ReadAsStringAsync();
-                                ClientModel autoClient_ = JsonConvert.DeserializeObject<ClientModel>(contentClientWay1);
-
-                                if (autoClient_.MessageState == "S")
-                                {
-                                    App.IS_EROTIC_UNLOCKED = autoClient_.Unlocked_Erotic == 0 ? false : true;
-                                    App.IS_GAME_UNLOCKED = autoClient_.Unlocked_Game == 0 ? false : true;
-                                    App.IS_NEVER_UNLOCKED = autoClient_.Unlocked_Never == 0 ? false : true;
-                                    App.IS_TRUTH_UNLOCKED = autoClient_.Unlocked_Truth == 0 ? false : true;
-                                    App.IS_STRIP_UNLOCKED = autoClient_.Unlocked_Strip == 0 ? false : true;
-                                }
-                            }
-                        }
-                        else if (client_.MessageState == "S")
-                        {
-                            App.IS_EROTIC_UNLOCKED = client_.Unlocked_Erotic == 0 ? false : true;
-                            App.IS_GAME_UNLOCKED = client_.Unlocked_Game == 0 ? false : true;
-                            App.IS_NEVER_UNLOCKED = client_.Unlocked_Never == 0 ? false : true;
-                            App.IS_TRUTH_UNLOCKED = client_.Unlocked_Truth == 0 ? false : true;
-                            App.IS_STRIP_UNLOCKED = client_.Unlocked_Strip == 0 ? false : true;
-                        }
-                    }
-                } else if (FacebookManager.Instance.FBPerson != null)
-                {
-                    await DisplayAlert("FB Connected User",
-                        "Name: " + FacebookManager.Instance.FBPerson.Name +
-                        "\nUser ID: " + FacebookManager.Instance.FBPerson.Id +
-                        "\nPicture: " + FacebookManager.Instance.FBPerson.Picture.Data.Url, "Ok");
-
-                    HttpClient client = new HttpClient();
-                    var uriClient = new Uri(String.Format(AppConstants.SearchClientEmail, App.ALRELIN_MENU_ID, FacebookManager.Instance.FBPerson.Id));
-                    var responseClient = await client.GetAsync(uriClient);
-
-                    if (responseClient.IsSuccessStatusCode)
-                    {
-                        var contentClient = await responseClient.Content.ReadAsStringAsync();
-                        ClientModel client_ = JsonConvert.DeserializeObject<ClientModel>(contentClient);
-                        if (client_.MessageState == "E")
-                        {
-                            RegisterClient(FacebookManager.Instance.FBPerson.Id);
-                        }
-                        else if (client_.MessageState == "W")
-                        {
-                            //1.- Si el cliente no ha hecho asociación con la App ID, se hace y se actualiza la info del cliente.
-                            var uriAutoLoginClient = new Uri(String.Format(AppConstants.AutoLoginClientAppId, App.ALRELIN_MENU_ID, FacebookManager.Instance.FBPerson.Id));
-                            var responseAutoLgoinClient = await client.GetAsync(uriAutoLoginClient);
-                            if (responseAutoLgoinClient.IsSuccessStatusCode)
-                            {
-                                var contentClientWay1 = await responseAutoLgoinClient.Content.ReadAsStringAsync();
-                                ClientModel autoClient_ = JsonConvert.DeserializeObject<ClientModel>(contentClientWay1);
-
-                                if (autoClient_.MessageState == "S")
-                                {
-                                    App.IS_EROTIC_UNLOCKED = autoClient_.Unlocked_Erotic == 0 ? false : true;
-                                    App.IS_GAME_UNLOCKED = autoClient_.Unlocked_Game == 0 ? false : true;
-                                    App.IS_NEVER_UNLOCKED = autoClient_.Unlocked_Never == 0 ? false : true;
-                                    App.IS_TRUTH_UNLOCKED = autoClient_.Unlocked_Truth == 0 ? false : true;
-                                    App.IS_STRIP_UNLOCKED = autoClient_.Unlocked_Strip == 0 ? false : true;
-                                }
-                            }
-                        }
-                        else if (client_.MessageState == "S")
-                        {
-                            App.IS_EROTIC_UNLOCKED = client_.Unlocked_Erotic == 0 ? false : true;
-                            App.IS_GAME_UNLOCKED = client_.Unlocked_Game == 0 ? false : true;
-                            App.IS_NEVER_UNLOCKED = client_.Unlocked_Never == 0 ? false : true;
-                            App.IS_TRUTH_UNLOCKED = client_.Unlocked_Truth == 0 ? false : true;
-                            App.IS_STRIP_UNLOCKED = client_.Unlocked_Strip == 0 ? false : true;
-                        }
-                    }
-
-                }
-
-                unlock.IsVisible = false;
-                unlock_game.IsVisible = false;
-                unlock_erotic.IsVisible = false;
-                unlock_never.IsVisible = false;
-                unlock_truth.IsVisible = false;
-                unlock_strip.IsVisible = false;
-            }
-
-            base.OnAppearing();
-		}
-
-        #region Google Signin
-        private async void RegisterClient(string code)
-        {
-            HttpClient client = new HttpClient();
-            var uri = new Uri(AppConstants.RegisterClient);
-
-            var json = JsonConvert.SerializeObject(new
-            {
-                app_code = App.ALRELIN_MENU_ID,
-                code = code,
-                email = GoogleManager.Instance.GoogleUser.Email,
-                name = GoogleManager.Instance.GoogleUser.Name,
-                family_name = GoogleManager.Instance.GoogleUser.FamilyName,
-                given_name = GoogleManager.Instance.GoogleUser.GivenName,
-                id = GoogleManager.Instance.GoogleUser.Id,
-                picture_url = GoogleManager.Instance.GoogleUser.PictureUrl,
-                server_auth_code = GoogleManager.Instance.GoogleUser.ServerAuthCode,
-
-                provider = 1,
-                unlocked_erotic = 0,
-                unlocked_game = 0,           
-                unlocked_never = 0,              
-                unlocked_truth = 0,            
-                unlocked_strip = 0
-            });
-
-            var content = new StringContent(json, Encoding.UTF8, "application/json");
-            var response = await client.PostAsync(uri, content);
-
-            if (response.IsSuccessStatusCode)
-            {
-                var result = await response.Content.ReadAsStringAsync();
-                ResultAPI resultAPI = JsonConvert.DeserializeObject<ResultAPI>(result);
-            }
-        }
-
-        private async void OnGoogleSignInButtonTap()
-        {
-            await GoogleManager.Instance.StartSignInWithGoogle(this);
-        }
-
-        public void SignInWithGoogleAsyncOnComplete(object obj)
-        {
-            GoogleManager.Instance.SignInWithGoogleAsyncOnComplete(obj);
-        }
-        #endregion
-
-        #region Facebook Signin
-        private void OnFacebookSignInButtonTap()
-        {
-            FacebookManager.Instance.StartLogInWithFacebook(this);
-        }
-
-        public void OnLoginComplete(object obj)
-        {
-            FacebookManager.Instance.OnLoginComplete(obj);
-        }
-        #endregion
     }
 }

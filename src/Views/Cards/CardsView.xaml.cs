@@ -13,6 +13,8 @@ using Xamarin.Forms.Xaml;
 
 namespace JalneVia.Views.Cards
 {
+    using Card = JalneVia.Entities.Card;
+
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CardsView : ContentPage
     {

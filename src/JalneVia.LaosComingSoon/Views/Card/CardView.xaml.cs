@@ -5,7 +5,6 @@ using JalneVia.Manager;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Shapes;
 using JalneVia.Enums;
 
 namespace JalneVia.Views.Card {

@@ -4,7 +4,6 @@ using JalneVia.Authentication.Google.Entities;
 using JalneVia.Authentication.Google.Interfaces;
 using JalneVia.Entities;
 using JalneVia.Enums;
-using JalneVia.Exceptions;
 using JalneVia.Manager;
 using Newtonsoft.Json;
 using Plugin.InAppBilling;

@@ -1,0 +1,7 @@
+namespace JalneVia.Authentication.Facebook.Entities
+{
+    public class FacebookOAuthToken
+    {
+        public string AccessToken { get; set; }
+    }
+}

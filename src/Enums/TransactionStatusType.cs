@@ -1,0 +1,8 @@
+namespace JalneVia.Enums
+{
+    public enum TransactionStatusType
+    {
+        Success = 1,
+        Error = 2
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+
+namespace JalneVia.Extensions
+{
+    public static class ListExtensions
+    {
+        private static readonly Random random = new Random();
+
+        // Fisher-Yates: a random order, in place
+        public static void Shuffle<T>(this IList<T> list)
+        {
+            for (int i = list.Count - 1; i > 0; i--)
+            {
+                int j = random.Next(i + 1);
+                T item = list[i];
+                list[i] = list[j];
+                list[j] = item;
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace JalneVia.ViewModels.Cards
+{
+    public class CardsViewModel
+    {
+    }
+}
