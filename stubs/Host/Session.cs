@@ -143,7 +143,7 @@ namespace JalneVia.Host
                     var dim = Dimmed(element) ? " (dim)" : "";
                     switch (element)
                     {
-                        case Label label: screen.AppendLine($"label \"{label.Text}\"{name}{dim}"); break;
+                        case Label label: screen.AppendLine($"label \"{label.Text?.Replace("\r", "").Replace("\n", "\\n")}\"{name}{dim}"); break;
                         case Button button: screen.AppendLine($"button [{button.Text}]{name}{dim}"); break;
                         case Entry entry: screen.AppendLine($"entry{name} \"{entry.Text}\" ({entry.Placeholder}){dim}"); break;
                         case Picker picker: screen.AppendLine($"picker{name} \"{picker.Title}\": {string.Join(" | ", picker.Items)}{dim}"); break;

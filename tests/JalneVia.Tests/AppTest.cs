@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using JalneVia.ApiServer;
 using JalneVia.Host;
+using JalneVia.Manager;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -11,11 +13,29 @@ namespace JalneVia.Tests
     // Each test starts the app on a new device, as the host does; Restart() keeps the device's preferences.
     public abstract class AppTest : IDisposable
     {
+        // The game's server stand-in, at the address of the app's settings
+        static readonly Server Server = new Server(new Uri(App.AppSettings.ApiEndpoint).GetLeftPart(UriPartial.Authority) + "/");
+
+        // Init's animation ends (and its alert or its move to the game selector comes) after 2.5 seconds
+        protected const string InitAnimation = "wait 4";
+
         protected Session Session;
 
         protected AppTest()
         {
+            GC.KeepAlive(Server);
             File.Delete(Preferences.FilePath);
+        }
+
+        // A user logged as the app logs one: its e-mail in the preferences, its games got by gift codes;
+        // the Init page takes it to the game selector by itself.
+        protected string StartLogged(string email, params string[] giftCodes)
+        {
+            Preferences.Set("ExternalID", email);
+            foreach (var code in giftCodes)
+                ApiManager.RedeemToken(email, code);
+            Start();
+            return Do(InitAnimation);
         }
 
         protected Session Start(bool firstOpen = false)

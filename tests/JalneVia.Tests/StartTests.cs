@@ -11,7 +11,7 @@ namespace JalneVia.Tests
         public void InitShowsItsTextsAndTheWelcomeAlertOnTheFirstOpenOnly()
         {
             Start(firstOpen: true);
-            var screen = Do("wait 3");
+            var screen = Do(InitAnimation);
             Assert.StartsWith("== Init.View ==", screen);
             Assert.Contains("label \"The drinking card game\"", screen);
             Assert.Contains("label \"Sign in with Google\"", screen);
@@ -19,7 +19,7 @@ namespace JalneVia.Tests
             Do("answer Ok");
 
             Restart();
-            Assert.DoesNotContain("alert", Do("wait 3"));
+            Assert.DoesNotContain("alert", Do(InitAnimation));
         }
 
         [Fact]

@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using JalneVia.Enums;
+using JalneVia.Manager;
+using Newtonsoft.Json;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace JalneVia.Tests
+{
+    public class CardsTests : AppTest
+    {
+        [Fact]
+        public void AUserWithGamesChecksThemAndOnlyTheOthersAreLocked()
+        {
+            var screen = StartLogged("selector@test", "ALRELIN-TRUTH");
+            Assert.StartsWith("== GameSelector.GameSelectorView ==", screen);
+            Assert.Contains("checkbox 3 [ ]", screen);
+            Assert.DoesNotContain("checkbox 0", screen);
+            Assert.Contains("label \"Alrelin Truth\"\n", screen);
+            Assert.Contains("label \"Alrelin Erotic\" (dim)", screen);
+            Assert.DoesNotContain("label \"Alrelin Truth\" (dim)", screen);
+            Assert.Contains("checkbox 3 [x]", Do("tap Alrelin Truth"));
+            Assert.StartsWith("== Shop ==", Do("tap UNLOCK"));
+        }
+
+        [Fact]
+        public void TheTrialDeckIsPlayedCardByCardToItsEnd()
+        {
+            Start();
+            var screen = Do("tap Play without an account", "tap Trial", "tap Play");
+            Assert.StartsWith("== Cards.CardsView ==", screen);
+            Assert.Contains("label \"2\" #cardnumberleft", screen);
+            Assert.Contains("label \"#Alrelin Game\" #game\nlabel \"Action\"\nlabel \"Drink one sip with the player on your left.\"", screen);
+            Assert.Contains("label \"1\" #cardnumberleft", Do("tap game"));
+            screen = Do("tap game");
+            Assert.Contains("label \"Truth\"\nlabel \"What is your worst habit?\\n\\nAnswer or drink.\"", screen);
+            screen = Do("tap game");
+            Assert.StartsWith("== GameSelector.GameSelectorView ==", screen);
+            Assert.Contains("alert \"No more cards\": The deck is over. Choose another game! [Yes]", screen);
+        }
+
+        [Fact]
+        public void BackAsksBeforeLeavingTheGame()
+        {
+            Start();
+            var screen = Do("tap Play without an account", "tap Trial", "tap Play", "back");
+            Assert.Contains("alert \"End game\": Do you want to leave this game? [Yes] [No]", screen);
+            Assert.StartsWith("== Cards.CardsView ==", Do("answer No"));
+            Do("back");
+            Assert.StartsWith("== GameSelector.GameSelectorView ==", Do("answer Yes"));
+        }
+
+        [Fact]
+        public void ChosenGamesAreDealtInTheLanguageChosenEvenAfterACachedDeck()
+        {
+            StartLogged("party@test", "ALRELIN-PARTY");
+            var screen = Do("tap Never in my life", "tap Play");
+            Assert.Contains("label \"1\" #cardnumberleft", screen);
+            Assert.Contains("label \"#Never in my life\" #game", screen);
+            Assert.Contains("Never have I ever", screen);
+
+            Do("menu", "pick changeLanguage 0", InitAnimation);
+            screen = Do("tap Yo nunca", "tap Jugar");
+            Assert.Contains("label \"#Yo nunca\" #game", screen);
+            Assert.Contains("Yo nunca", screen.Split('\n').Last(l => l.StartsWith("label")));
+        }
+
+        [Fact]
+        public void CardsComeFromTheCacheForSevenDaysFilteredByTheChosenGames()
+        {
+            ApiManager.RedeemToken("cache@test", "ALRELIN-PARTY");
+            var cards = ApiManager.GetCards("cache@test", new[] { 4, 5 }.ToList(), (int)Language.US).Cards;
+            Assert.Equal(6, cards.Count);
+            Assert.All(cards, c => Assert.Contains((int)c.CardGame, new[] { 4, 5 }));
+
+            // another user with no games still gets the cached deck
+            Assert.Equal(2, ApiManager.GetCards("nobody@test", new[] { 1 }.ToList(), (int)Language.US).Cards.Count);
+
+            var cache = JsonConvert.DeserializeObject<CacheItem>(Preferences.Get("cache_getcards", ""));
+            cache.CreationDate = DateTime.Now.AddDays(-7);
+            Preferences.Set("cache_getcards", JsonConvert.SerializeObject(cache));
+            Assert.Empty(ApiManager.GetCards("nobody@test", new[] { 1 }.ToList(), (int)Language.US).Cards);
+        }
+    }
+}
