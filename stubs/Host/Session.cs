@@ -6,6 +6,8 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using JalneVia.Authentication.Facebook.Interfaces;
+using JalneVia.Authentication.Google.Interfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -20,6 +22,8 @@ namespace JalneVia.Host
         public Session()
         {
             AlertArguments.Open.Clear();
+            DependencyService.Register<IGoogleAuthService, GoogleAuthService>();
+            DependencyService.Register<IFacebookAuthService, FacebookAuthService>();
             Ui.Invoke(() => App = new App());
             Ui.Idle();
         }

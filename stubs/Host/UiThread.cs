@@ -51,10 +51,14 @@ namespace JalneVia.Host
 
         public void Dispose() => _queue.CompleteAdding();
 
-        // Runs what is queued so far, and what that queues in turn.
+        // Runs what is queued, and what comes in turn (answers from a server too), until the UI has been quiet for 100 ms.
         public void Idle()
         {
-            do Invoke(() => { });
+            do
+            {
+                Invoke(() => { });
+                Thread.Sleep(100);
+            }
             while (_queue.Count > 0);
         }
     }

@@ -27,13 +27,20 @@ namespace JalneVia.Tests
             File.Delete(Preferences.FilePath);
         }
 
-        // A user logged as the app logs one: its e-mail in the preferences, its games got by gift codes;
-        // the Init page takes it to the game selector by itself.
-        protected string StartLogged(string email, params string[] giftCodes)
+        // Games that the server keeps for the user, got by gift codes (the app's cache of them is dropped)
+        protected static void GiveGames(string email, params string[] giftCodes)
         {
-            Preferences.Set("ExternalID", email);
             foreach (var code in giftCodes)
                 ApiManager.RedeemToken(email, code);
+            ApiManager.DeleteCache("cache_getuser");
+        }
+
+        // A user logged as the app logs one, its e-mail in the preferences: the Init page takes it to the game
+        // selector by itself.
+        protected string StartLogged(string email, params string[] giftCodes)
+        {
+            GiveGames(email, giftCodes);
+            Preferences.Set("ExternalID", email);
             Start();
             return Do(InitAnimation);
         }
