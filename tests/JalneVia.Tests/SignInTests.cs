@@ -25,7 +25,7 @@ namespace JalneVia.Tests
         public void FacebookSignInUnlocksTheGiftCodeAndTheShop()
         {
             Start();
-            Do("tap Play without an account", "menu", "tap Gift code", "tap Sign in with Facebook");
+            Do(InitAnimation, "tap Play without an account", "menu", "tap Gift code", "tap Sign in with Facebook");
             var screen = Do("type account bob@facebook.test", "tap Sign in", "wait 1");
             Assert.Contains("alert \"Signed in\": You are signed in. [Ok]", screen);
             screen = Do("answer Ok", "wait 1");
