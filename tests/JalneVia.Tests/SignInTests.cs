@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using JalneVia.Authentication.Google;
 using Xunit;
 
@@ -49,9 +50,9 @@ namespace JalneVia.Tests
         }
 
         [Fact]
-        public void TheUserInfoServiceRefusesAnUnknownToken()
+        public async Task TheUserInfoServiceRefusesAnUnknownToken()
         {
-            Assert.Null(new GoogleAccountInfoService().GetEmailAsync("Bearer", "unknown").Result);
+            Assert.Null(await new GoogleAccountInfoService().GetEmailAsync("Bearer", "unknown"));
         }
     }
 }
