@@ -10,7 +10,7 @@ namespace Xamarin.Essentials
     // The device's preferences, kept in a JSON file so that they outlive a restart of the app.
     public static class Preferences
     {
-        public static string FilePath { get; set; } = Path.Combine(AppContext.BaseDirectory, "preferences.json");
+        public static readonly string FilePath = Path.Combine(AppContext.BaseDirectory, "preferences.json");
 
         static Dictionary<string, string> Read() =>
             File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();

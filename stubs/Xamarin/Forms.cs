@@ -82,11 +82,10 @@ namespace Xamarin.Forms
         public double Scale { get; set; } = 1;
         public double TranslationX { get; set; }
         public double TranslationY { get; set; }
-        public Color BackgroundColor { get; set; } = Color.Default;
+        public Color BackgroundColor { get; set; }
         public double WidthRequest { get; set; } = -1;
         public double HeightRequest { get; set; } = -1;
         public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
-        public Style Style { get; set; }
     }
 
     public class View : VisualElement
@@ -133,7 +132,6 @@ namespace Xamarin.Forms
         public IList<RowDefinition> RowDefinitions { get; } = new List<RowDefinition>();
         public IList<ColumnDefinition> ColumnDefinitions { get; } = new List<ColumnDefinition>();
         public double RowSpacing { get; set; } = 6;
-        public double ColumnSpacing { get; set; } = 6;
         public static void SetRow(Element view, int row) { view.AttachedProperties["Grid.Row"] = row; }
     }
 
@@ -162,24 +160,23 @@ namespace Xamarin.Forms
     public enum TextAlignment { Start, Center, End }
 
     [Flags]
-    public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
+    public enum FontAttributes { None = 0, Bold = 1 }
 
     public class Label : View
     {
         public string Text { get; set; }
-        public Color TextColor { get; set; } = Color.Default;
+        public Color TextColor { get; set; }
         public double FontSize { get; set; }
         public string FontFamily { get; set; }
         public FontAttributes FontAttributes { get; set; }
         public TextAlignment HorizontalTextAlignment { get; set; }
         public TextAlignment VerticalTextAlignment { get; set; }
-        public double LineHeight { get; set; } = -1;
     }
 
     public class Button : View
     {
         public string Text { get; set; }
-        public Color TextColor { get; set; } = Color.Default;
+        public Color TextColor { get; set; }
         public double FontSize { get; set; }
         public string FontFamily { get; set; }
         public ICommand Command { get; set; }
@@ -191,25 +188,19 @@ namespace Xamarin.Forms
         }
     }
 
-    public enum ReturnType { Default, Done, Go, Next, Search, Send }
-
     public class Entry : View
     {
         public string Text { get; set; }
         public string Placeholder { get; set; }
-        public Color PlaceholderColor { get; set; } = Color.Default;
-        public Color TextColor { get; set; } = Color.Default;
-        public double FontSize { get; set; }
         public string FontFamily { get; set; }
         public TextAlignment HorizontalTextAlignment { get; set; }
-        public ReturnType ReturnType { get; set; }
     }
 
     public class Picker : View
     {
         int _selectedIndex = -1;
         public string Title { get; set; }
-        public Color TitleColor { get; set; } = Color.Default;
+        public Color TitleColor { get; set; }
         public IList<string> Items { get; } = new List<string>();
         public event EventHandler SelectedIndexChanged;
         public int SelectedIndex
@@ -228,10 +219,10 @@ namespace Xamarin.Forms
     public class CheckBox : View
     {
         public bool IsChecked { get; set; }
-        public Color Color { get; set; } = Color.Default;
+        public Color Color { get; set; }
     }
 
-    public enum Aspect { AspectFit, AspectFill, Fill }
+    public enum Aspect { AspectFit, AspectFill }
 
     public class Image : View
     {
@@ -270,7 +261,6 @@ namespace Xamarin.Forms
     public class Page : VisualElement
     {
         public string Title { get; set; }
-        public ImageSource BackgroundImageSource { get; set; }
         public INavigation Navigation { get; } = new NavigationProxy();
 
         protected virtual void OnAppearing() { }
@@ -300,8 +290,6 @@ namespace Xamarin.Forms
     {
         public NavigationPage(Page root) { CurrentPage = Adopt(root); }
         public Page CurrentPage { get; }
-        public Color BarBackgroundColor { get; set; } = Color.Default;
-        public Color BarTextColor { get; set; } = Color.Default;
         public override IEnumerable<Element> LogicalChildren => new[] { CurrentPage };
         public override void SendAppearing() { CurrentPage.SendAppearing(); }
         public static void SetTitleView(Element page, View view) { page.AttachedProperties["NavigationPage.TitleView"] = view; }
@@ -470,15 +458,12 @@ namespace Xamarin.Forms
 
     public struct Color
     {
-        public Color(double r, double g, double b, double a = 1) { R = r; G = g; B = b; A = a; IsDefault = false; }
+        public Color(double r, double g, double b, double a = 1) { R = r; G = g; B = b; A = a; }
         public double R { get; }
         public double G { get; }
         public double B { get; }
         public double A { get; }
-        public bool IsDefault { get; private set; }
 
-        public static readonly Color Default = new Color { IsDefault = true };
-        public static readonly Color Transparent = new Color(1, 1, 1, 0);
         public static readonly Color White = new Color(1, 1, 1);
         public static readonly Color Black = new Color(0, 0, 0);
         public static readonly Color Green = FromHex("#008000");
@@ -493,8 +478,6 @@ namespace Xamarin.Forms
             double Part(int shift) => ((value >> shift) & 0xFF) / 255.0;
             return new Color(Part(16), Part(8), Part(0), hex.Length == 8 ? Part(24) : 1);
         }
-
-        public override string ToString() => IsDefault ? "Default" : $"#{(int)(A * 255):X2}{(int)(R * 255):X2}{(int)(G * 255):X2}{(int)(B * 255):X2}";
     }
 
     public struct Thickness
@@ -523,7 +506,6 @@ namespace Xamarin.Forms
         public static readonly LayoutOptions Fill = new LayoutOptions(LayoutAlignment.Fill, false);
         public static readonly LayoutOptions StartAndExpand = new LayoutOptions(LayoutAlignment.Start, true);
         public static readonly LayoutOptions CenterAndExpand = new LayoutOptions(LayoutAlignment.Center, true);
-        public static readonly LayoutOptions EndAndExpand = new LayoutOptions(LayoutAlignment.End, true);
         public static readonly LayoutOptions FillAndExpand = new LayoutOptions(LayoutAlignment.Fill, true);
     }
 

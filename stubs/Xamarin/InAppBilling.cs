@@ -42,9 +42,9 @@ namespace Plugin.InAppBilling.Abstractions
 {
     public enum ItemType { InAppPurchase, Subscription }
 
-    public enum PurchaseState { Purchased, Canceled, Failed }
+    public enum PurchaseState { Purchased, Canceled }
 
-    public enum PurchaseError { AppStoreUnavailable, BillingUnavailable, PaymentInvalid, PaymentNotAllowed, UserCancelled, GeneralError }
+    public enum PurchaseError { AppStoreUnavailable, BillingUnavailable, PaymentInvalid, PaymentNotAllowed }
 
     public class InAppBillingPurchase
     {
