@@ -151,6 +151,7 @@ namespace JalneVia.Host
                         case Button button: screen.AppendLine($"button [{button.Text}]{name}{dim}"); break;
                         case Entry entry: screen.AppendLine($"entry{name} \"{entry.Text}\" ({entry.Placeholder}){dim}"); break;
                         case Picker picker: screen.AppendLine($"picker{name} \"{picker.Title}\": {string.Join(" | ", picker.Items)}{dim}"); break;
+                        case Image image: screen.AppendLine($"image \"{image.Source}\"{name}{dim}"); break;
                         case CheckBox box: screen.AppendLine($"checkbox{name} {box.ClassId} [{(box.IsChecked ? "x" : " ")}]{dim}"); break;
                     }
                 }

@@ -32,12 +32,24 @@ namespace JalneVia.Tests
             Assert.StartsWith("== Cards.CardsView ==", screen);
             Assert.Contains("label \"2\" #cardnumberleft", screen);
             Assert.Contains("label \"#Alrelin Game\" #game\nlabel \"Action\"\nlabel \"Drink one sip with the player on your left.\"", screen);
-            Assert.Contains("label \"1\" #cardnumberleft", Do("tap game"));
+            AssertCups(1, screen);
+            screen = Do("tap game");
+            Assert.Contains("label \"1\" #cardnumberleft", screen);
+            AssertCups(2, screen);
             screen = Do("tap game");
             Assert.Contains("label \"Truth\"\nlabel \"What is your worst habit?\\n\\nAnswer or drink.\"", screen);
+            AssertCups(3, screen);
             screen = Do("tap game");
             Assert.StartsWith("== GameSelector.GameSelectorView ==", screen);
             Assert.Contains("alert \"No more cards\": The deck is over. Choose another game! [Yes]", screen);
+        }
+
+        // The card's colour image, and as many cups not dimmed as its colour (green 1 to black 4)
+        static void AssertCups(int color, string screen)
+        {
+            Assert.Contains($"image \"color_{color}\" #colorImage\n", screen);
+            for (int cup = 1; cup <= 4; cup++)
+                Assert.Contains($" #Copa{cup}" + (cup <= color ? "\n" : " (dim)\n"), screen);
         }
 
         [Fact]
