@@ -83,7 +83,8 @@ namespace JalneVia.ApiServer
                     answer = new { TransactionStatus = Success, Games = Games(user) };
                     break;
                 case "api/GetCards":
-                    answer = new { TransactionStatus = Success, Cards = Cards(c => Games(user).Contains(c.Game), int.Parse(query["language"])) };
+                    // every game's cards: the app caches them for all users and picks the chosen games itself
+                    answer = new { TransactionStatus = Success, Cards = Cards(c => true, int.Parse(query["language"])) };
                     break;
                 case "api/GetTrialCards":
                     answer = new { TransactionStatus = Success, Cards = Cards(c => c.Trial, int.Parse(query["language"])) };

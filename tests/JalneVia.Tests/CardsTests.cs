@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using JalneVia.Entities;
 using JalneVia.Enums;
 using JalneVia.Manager;
 using Newtonsoft.Json;
@@ -81,18 +82,21 @@ namespace JalneVia.Tests
         [Fact]
         public void CardsComeFromTheCacheForSevenDaysFilteredByTheChosenGames()
         {
-            ApiManager.RedeemToken("cache@test", "ALRELIN-PARTY");
             var cards = ApiManager.GetCards("cache@test", new[] { 4, 5 }.ToList(), (int)Language.US).Cards;
             Assert.Equal(6, cards.Count);
             Assert.All(cards, c => Assert.Contains((int)c.CardGame, new[] { 4, 5 }));
 
-            // another user with no games still gets the cached deck
-            Assert.Equal(2, ApiManager.GetCards("nobody@test", new[] { 1 }.ToList(), (int)Language.US).Cards.Count);
-
+            // the cached deck, here without game 1, is dealt instead of the server's
             var cache = JsonConvert.DeserializeObject<CacheItem>(Preferences.Get("cache_getcards", ""));
+            var deck = JsonConvert.DeserializeObject<GetCardsResponse>(cache.Data);
+            deck.Cards.RemoveAll(c => (int)c.CardGame == 1);
+            cache.Data = JsonConvert.SerializeObject(deck);
+            Preferences.Set("cache_getcards", JsonConvert.SerializeObject(cache));
+            Assert.Empty(ApiManager.GetCards("cache@test", new[] { 1 }.ToList(), (int)Language.US).Cards);
+
             cache.CreationDate = DateTime.Now.AddDays(-7);
             Preferences.Set("cache_getcards", JsonConvert.SerializeObject(cache));
-            Assert.Empty(ApiManager.GetCards("nobody@test", new[] { 1 }.ToList(), (int)Language.US).Cards);
+            Assert.Equal(2, ApiManager.GetCards("cache@test", new[] { 1 }.ToList(), (int)Language.US).Cards.Count);
         }
     }
 }
