@@ -172,7 +172,10 @@ namespace JalneVia.Manager
 
                     result = JsonConvert.DeserializeObject<GetCardsResponse>(cacheResult);
 
-                    StoreOnCache("cache_trialcards", cacheResult);
+                    if (result != null && result.TransactionStatus == TransactionStatusType.Success)
+                    {
+                        StoreOnCache("cache_trialcards", cacheResult);
+                    }
                 }
 
                 return result;
@@ -261,7 +264,7 @@ namespace JalneVia.Manager
 
         private static string GetUrlReddemParams(string externalID, string token)
         {
-            return "?externalID=" + externalID + "&token=" + token + "&key=" + Security.Encrypt(string.Concat(externalID, token));
+            return "?externalID=" + externalID + "&token=" + Uri.EscapeDataString(token) + "&key=" + Security.Encrypt(string.Concat(externalID, token));
         }
     }
 

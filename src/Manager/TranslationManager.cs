@@ -35,13 +35,13 @@ namespace JalneVia.Manager
 
             string cultureName = CultureInfo.CurrentUICulture.Name;
 
-            if (cultureName.Contains("ES"))
+            if (cultureName.Contains("ES") || cultureName.StartsWith("es"))
                 return Language.ES;
 
             if (cultureName.Contains("fr"))
                 return Language.FR;
 
-            if (cultureName.Contains("DE"))
+            if (cultureName.Contains("DE") || cultureName.StartsWith("de"))
                 return Language.DE;
 
             if (cultureName.Contains("it"))
@@ -61,6 +61,7 @@ namespace JalneVia.Manager
             Thread.CurrentThread.CurrentUICulture = cultureInfo;
 
             ApiManager.DeleteCache("cache_getcards");
+            ApiManager.DeleteCache("cache_trialcards");
 
             Preferences.Set("language", language.ToString());
 

@@ -1,10 +1,13 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using JalneVia.Entities;
 using JalneVia.Enums;
 using JalneVia.Manager;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xunit;
 
 namespace JalneVia.Tests
@@ -51,6 +54,39 @@ namespace JalneVia.Tests
             Assert.Contains($"image \"color_{color}\" #colorImage\n", screen);
             for (int cup = 1; cup <= 4; cup++)
                 Assert.Contains($" #Copa{cup}" + (cup <= color ? "\n" : " (dim)\n"), screen);
+        }
+
+        [Fact]
+        public void TheTrialDeckComesInTheDevicesSpanishThenInTheLanguageChosen()
+        {
+            // a device in Spanish outside Spain
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("es-MX");
+            try
+            {
+                Start();
+                Assert.Contains("Bebe un trago con quien esté a tu izquierda.", Do("tap Jugar sin cuenta", "tap Prueba", "tap Jugar"));
+                Do("menu", "pick changeLanguage 1");
+                Assert.Contains("Drink one sip with the player on your left.", Do("tap Play without an account", "tap Trial", "tap Play"));
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = null;
+            }
+        }
+
+        [Fact]
+        public void TheLoadingPageStopsTurningItsImageWhenClosed()
+        {
+            Start();
+            Image image = null;
+            Session.Ui.Invoke(() =>
+            {
+                var loading = new Views.Loading();
+                image = (Image)((StackLayout)((StackLayout)loading.Content).Children[1]).Children[0];
+                loading.Close();
+            });
+            Thread.Sleep(2500);
+            Assert.Equal(0, image.Rotation);
         }
 
         [Fact]

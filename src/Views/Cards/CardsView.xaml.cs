@@ -38,7 +38,7 @@ namespace JalneVia.Views.Cards
            
             if (response == null || response != null && response.TransactionStatus != TransactionStatusType.Success)
             {
-                DisplayAlert(TranslationManager.Instance.GetTranslation("error_common_title"), TranslationManager.Instance.GetTranslation("error_common_title"), "Ok");
+                DisplayAlert(TranslationManager.Instance.GetTranslation("error_common_title"), TranslationManager.Instance.GetTranslation("error_common_text"), "Ok");
                 return;
             }
 

@@ -9,6 +9,8 @@ namespace JalneVia.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Loading : ContentPage
     {
+        bool _closed;
+
         public Loading()
         {
             InitializeComponent();
@@ -17,7 +19,7 @@ namespace JalneVia.Views
 
         async Task RotateElement(VisualElement element)
         {
-            while (true)
+            while (!_closed)
             {
                 await element.RotateTo(360.0, 2000, Easing.Linear);
                 await element.RotateTo(0, 0);
@@ -25,6 +27,7 @@ namespace JalneVia.Views
         }
 
         public void Close(){
+            _closed = true;
             Navigation.PopModalAsync();
         }
     }

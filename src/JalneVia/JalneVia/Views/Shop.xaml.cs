@@ -115,29 +115,27 @@ namespace JalneVia.Views
 
         public async void OnAuthenticationCompleted(GoogleOAuthToken token)
         {
-            await DisplayAlert(TranslationManager.Instance.GetTranslation("login_correct"), TranslationManager.Instance.GetTranslation("login_correct_text"), "Ok");
-
             if (await UserManager.Authenticate(token))
             {
+                await DisplayAlert(TranslationManager.Instance.GetTranslation("login_correct"), TranslationManager.Instance.GetTranslation("login_correct_text"), "Ok");
                 this.CheckAnonymous();
             }
             else
             {
-                await DisplayAlert(TranslationManager.Instance.GetTranslation("error_common_title"), TranslationManager.Instance.GetTranslation("error_common_title"), "Ok");
+                await DisplayAlert(TranslationManager.Instance.GetTranslation("error_common_title"), TranslationManager.Instance.GetTranslation("error_common_text"), "Ok");
             }
         }
 
         public async void OnAuthenticationCompleted(FacebookOAuthToken token)
         {
-            await DisplayAlert(TranslationManager.Instance.GetTranslation("login_correct"), TranslationManager.Instance.GetTranslation("login_correct_text"), "Ok");
-
             if (await UserManager.Authenticate(token))
             {
+                await DisplayAlert(TranslationManager.Instance.GetTranslation("login_correct"), TranslationManager.Instance.GetTranslation("login_correct_text"), "Ok");
                 CheckAnonymous();
             }
             else
             {
-                await DisplayAlert(TranslationManager.Instance.GetTranslation("error_common_title"), TranslationManager.Instance.GetTranslation("error_common_title"), "Ok");
+                await DisplayAlert(TranslationManager.Instance.GetTranslation("error_common_title"), TranslationManager.Instance.GetTranslation("error_common_text"), "Ok");
             }
         }
 

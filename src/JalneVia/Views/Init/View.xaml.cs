@@ -110,7 +110,7 @@ namespace JalneVia.Views.Init
                                 .GetTranslation("error_common_title"),
                                TranslationManager
                                 .Instance
-                                .GetTranslation("error_common_title"), "Ok");
+                                .GetTranslation("error_common_text"), "Ok");
             }
         }
 
@@ -127,7 +127,7 @@ namespace JalneVia.Views.Init
                                 .GetTranslation("error_common_title"),
                                TranslationManager
                                 .Instance
-                                .GetTranslation("error_common_title"), "Ok");
+                                .GetTranslation("error_common_text"), "Ok");
             }
         }
 
