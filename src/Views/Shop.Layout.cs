@@ -1,7 +1,6 @@
 using JalneVia.Authentication.Google.Interfaces;
 using JalneVia.Controls;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using JalneVia.Authentication.Facebook.Interfaces;
 
 namespace JalneVia.Views
@@ -275,7 +274,7 @@ namespace JalneVia.Views
 
         private static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static T GetResource<T>(string key)

@@ -57,13 +57,11 @@ namespace JalneVia.Views.GameSelector
 				//Box to Shop in case exists blocked games
 				if (gamesToUnlock.Any())
 				{
-					var layout = new StackLayout();
+					var layoutGames = new StackLayout();
 					
-					layout.BackgroundColor = Color.FromHex("#ddd");
-					layout.Padding = 10;
-					layout.Margin = new Thickness(){ Top = 10 };
-
-					var layoutGames = layout;
+					layoutGames.BackgroundColor = Color.FromHex("#ddd");
+					layoutGames.Padding = 10;
+					layoutGames.Margin = new Thickness(){ Top = 10 };
 
 					layoutGames.Children.Add(GetButtonUnlock());
 
@@ -173,26 +171,24 @@ namespace JalneVia.Views.GameSelector
 				Alignment = LayoutAlignment.Fill
 			};
 
-			var theLayout = layout;
-
 			var TapGestureRecognizer = new TapGestureRecognizer();
 			TapGestureRecognizer.Tapped += (sender, e) =>
 			{
 				selectCheckGame(id);
 			};
 
-			theLayout.GestureRecognizers.Add(TapGestureRecognizer);
+			layout.GestureRecognizers.Add(TapGestureRecognizer);
 
 			if (!active)
 			{
-				theLayout.Opacity = 0.3;
+				layout.Opacity = 0.3;
 			}
 
 			if (active)
 			{
 				var chkBox = new CheckBox() { Color = (Color)Application.Current.Resources["Orange"], ClassId = id };
 				_checkBoxList.Add(chkBox);
-				theLayout.Children.Add(chkBox);
+				layout.Children.Add(chkBox);
 			}
 			else
 			{
@@ -203,7 +199,7 @@ namespace JalneVia.Views.GameSelector
 					Margin = new Thickness() { Right = 10 }
 				};
 
-				theLayout.Children.Add(lockImg);
+				layout.Children.Add(lockImg);
 			}
 
 			//definicao do layout
@@ -247,12 +243,10 @@ namespace JalneVia.Views.GameSelector
 				HeightRequest = 100
 			};
 
-			theLayout.Children.Add(gameLayout);
-			theLayout.Children.Add(image);
+			layout.Children.Add(gameLayout);
+			layout.Children.Add(image);
 
-			var frm = new Frame { Padding = 0, Content = theLayout };
-
-			return frm;
+			return new Frame { Padding = 0, Content = layout };
 		}
 
 		#endregion
